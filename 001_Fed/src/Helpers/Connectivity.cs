@@ -1,0 +1,28 @@
+namespace Fed.Helpers
+{
+    using System.Threading.Tasks;
+
+    public static class Connectivity
+    {
+        /// <summary>  
+        /// Check whether internet is available.  
+        /// </summary>  
+        public static Task<bool> IsInternetAvailable()
+        {
+            // Any failure, including the 4-second timeout, reports no connectivity.
+            try
+            {
+                using (var client = new MyWebClient())
+                using (client.OpenRead("http://clients3.google.com/generate_204"))
+                {
+                    return Task.FromResult(true);
+                }
+            }
+            catch
+            {
+                return Task.FromResult(false);
+            }
+        }
+    }
+
+}

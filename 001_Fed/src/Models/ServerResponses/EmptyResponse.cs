@@ -1,0 +1,7 @@
+namespace Fed.Models.ServerResponses
+{
+    public class EmptyResponse
+    {
+        public bool Success { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Fed.Models.ServerResponses
+{
+    public class LoginResponse
+    {
+        public string AccessToken { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace _jalmeVio.Android.Model
+{
+    public class ActivateLockItem
+    {
+        public int LocalId { get; set; }
+        public string SerialCode { get; set; }
+        public string FalcutyAssigned { get; set; }
+        public int UnlockCode { get; set; }
+        public bool LockStatus { get; set; }
+    }
+}

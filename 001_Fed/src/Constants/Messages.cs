@@ -184,7 +184,7 @@ namespace Fed.Constants
             /// <summary>
             /// Must end with "/" for the endpoint joining to produce a valid address.
             /// </summary>
-            public const string BaseUrl = "https://www.unitguard.example/api/";
+            public static readonly string BaseUrl = System.Environment.GetEnvironmentVariable("JALMEVIO_API_URL") ?? "https://www.unitguard.example/api/";
             public const string LoginEndPoint = "account/login";
             public const string LogoutEndPoint = "account/logout";
             public const string ExchangeTokenEndPoint = "account/exchange-token";

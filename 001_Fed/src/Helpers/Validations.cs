@@ -10,9 +10,8 @@ namespace Fed.Helpers
     {
         public static bool EmailValidation(string emailAddress, out string message)
         {
-            // Loose pattern: the unescaped "." matches any character, so "a@b" with two more
-            // characters passes.
-            var regex = new Regex(@"^.+@.+..+$");
+            // Something, "@", then a part with a dot in it: "user@example" fails.
+            var regex = new Regex(@"^.+@.+\..+$");
 
             // Trimmed first so whitespace-only input gets the empty message; a null address throws
             // here.

@@ -42,7 +42,7 @@ namespace Fed.Helpers
         /// Order: connectivity, pending reports, local edits push, then on firstSync a full
         /// download that replaces locks, facilities and users.
         /// </summary>
-        public static async Task<SyncResult> SyncDatabaseAsync(string token, bool firstSync, CancellationTokenSource cancellationTokenSource = null)
+        public static async Task<SyncResult> SyncDatabaseAsync(string token, bool firstSync = false, CancellationTokenSource cancellationTokenSource = null)
         {
             try
             {

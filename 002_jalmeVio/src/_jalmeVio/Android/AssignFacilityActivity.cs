@@ -205,11 +205,13 @@ namespace _jalmeVio.Android
         public override void OnConfigurationChanged(global::Android.Content.Res.Configuration newConfig)
         {
             base.OnConfigurationChanged(newConfig);
-            // Initialize builds fresh views and reloads facilities, and the spinner goes back to
-            // the intent's FACILITY_ID rather than the selection made before the change.
+            // Initialize builds fresh views and reloads facilities; the selection made before the
+            // change is put back on the new spinner.
+            var selectedPosition = spinnerFacility.SelectedItemPosition;
             SetContentView(Resource.Layout.assign_facility);
             isResumed = false;
             Initialize();
+            spinnerFacility.SetSelection(selectedPosition);
 
             // The dialog outlives the change, so its width is recomputed from the new screen:
             // portrait 1080 px gives 972 px, and landscape 1920 px gives 1728 px.

@@ -15,5 +15,13 @@ namespace _jalmeVio.Android
             // Each OnCreate replaces the source with a fresh, uncancelled one.
             CancellationTokenSource = new CancellationTokenSource();
         }
+
+        protected void ShowAlert(string message)
+        {
+            var builder = new AlertDialog.Builder(this, Resource.Style.AlertDialogTheme);
+            builder.SetMessage(message);
+            builder.SetPositiveButton(Fed.Constants.Messages.AlertBoxButton.okAlertBox, (a, b) => { });
+            builder.Create().Show();
+        }
     }
 }

@@ -55,9 +55,8 @@ namespace _jalmeVio.Android.Adapter
             }
 
             holder.SerailCode.Text = _onboardLock[position].SerialCode;
-            // Unlike the activation list there is no null check here, so a lock whose FacilityID
-            // matches no stored facility throws while the row is bound.
-            holder.FacilityAssigned.Text = Repository.FindOne<Facility>(x => x.FacilityID == _onboardLock[position].FacilityID).FacilityName;
+            // As in the activation list, a FacilityID that matches no stored facility shows "N/A".
+            holder.FacilityAssigned.Text = Repository.FindOne<Facility>(x => x.FacilityID == _onboardLock[position].FacilityID)?.FacilityName ?? "N/A";
             // Row views are recycled, so the position goes on each icon's Tag and is refreshed on
             // every bind. Handlers read it at click time instead of capturing the position.
             holder.imgEdit.Tag = position;

@@ -28,6 +28,8 @@ namespace Tests
         [ModuleInitializer]
         internal static void Start()
         {
+            // The app's double-tap guard resets on a pool thread; tests blocking others must not delay it.
+            System.Threading.ThreadPool.SetMinThreads(32, 32);
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             var port = ((IPEndPoint)free.LocalEndpoint).Port;

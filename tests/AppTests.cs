@@ -55,6 +55,18 @@ namespace Tests
             Assert.Contains("(dialog) " + Messages.InvalidPasswordMessage, phone.Run("tap btnLoginSignIn"));
             phone.Run("dialog Ok");
             phone.Run("type txtLoginPassword secret13");
+            var previous = System.Net.WebRequest.DefaultWebProxy;
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:9");
+            try
+            {
+                Assert.Contains("(dialog) " + Messages.NoInternetConnectionMessage, phone.Run("tap btnLoginSignIn"));
+            }
+            finally
+            {
+                System.Net.WebRequest.DefaultWebProxy = previous;
+            }
+
+            phone.Run("dialog Ok");
             Assert.Contains("(dialog) " + Messages.LoginFailMessage, phone.Run("tap btnLoginSignIn"));
             Assert.False(Pref("loggedIn"));
         }

@@ -1,4 +1,5 @@
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.OS;
 
@@ -22,6 +23,20 @@ namespace _jalmeVio.Android
             builder.SetMessage(message);
             builder.SetPositiveButton(Fed.Constants.Messages.AlertBoxButton.okAlertBox, (a, b) => { });
             builder.Create().Show();
+        }
+
+        /// <summary>
+        /// False, after telling the user, when there is no connectivity.
+        /// </summary>
+        protected async Task<bool> IsOnlineAsync()
+        {
+            if (await Fed.Helpers.Connectivity.IsInternetAvailable())
+            {
+                return true;
+            }
+
+            ShowAlert(Fed.Constants.Messages.NoInternetConnectionMessage);
+            return false;
         }
     }
 }

@@ -76,9 +76,8 @@ namespace _jalmeVio.Android
                 return;
             }
 
-            if (!await Connectivity.IsInternetAvailable())
+            if (!await IsOnlineAsync())
             {
-                ShowAlert(Messages.NoInternetConnectionMessage);
                 return;
             }
 

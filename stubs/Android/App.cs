@@ -182,25 +182,20 @@ namespace Android.App
 
     public class Notification : Java.Lang.Object
     {
-        public string Title { get; private set; }
-
         public class Builder
         {
-            private readonly Notification notification = new Notification();
-
             public Builder(Context context, string channelId)
             {
             }
 
             public Builder SetContentTitle(string title)
             {
-                notification.Title = title;
                 return this;
             }
 
             public Notification Build()
             {
-                return notification;
+                return new Notification();
             }
         }
     }

@@ -176,9 +176,14 @@ namespace Android.App
             activity.OnCreate(state);
             if (!activity.IsFinishing && activity == Top)
             {
-                activity.Resumed = true;
-                activity.OnResume();
+                Resume(activity);
             }
+        }
+
+        private static void Resume(Activity activity)
+        {
+            activity.Resumed = true;
+            activity.OnResume();
         }
 
         private static void Pause(Activity activity)
@@ -208,8 +213,7 @@ namespace Android.App
 
             if (wasTop && Top != null && !Top.IsFinishing)
             {
-                Top.Resumed = true;
-                Top.OnResume();
+                Resume(Top);
             }
         }
 
@@ -221,13 +225,12 @@ namespace Android.App
         {
             Width = Width == 1080 ? 1920 : 1080;
             var activity = Top;
-            var handles = activity?.GetType().GetCustomAttribute<ActivityAttribute>()?.ConfigurationChanges ?? 0;
             if (activity == null)
             {
                 return;
             }
 
-            if (handles.HasFlag(ConfigChanges.Orientation))
+            if ((activity.GetType().GetCustomAttribute<ActivityAttribute>()?.ConfigurationChanges ?? 0).HasFlag(ConfigChanges.Orientation))
             {
                 activity.OnConfigurationChanged(new Content.Res.Configuration());
                 return;

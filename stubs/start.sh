@@ -4,11 +4,13 @@
 #   DEVICE_HOME  the phone's personal folder: database and preferences (default /tmp/jalmeVio-device)
 #   DATA         the stand-in server's data file (default: a copy of stubs/Server/data.json in DEVICE_HOME)
 #   PORT         the stand-in server's port (default 5080)
+#   JALMEVIO_API_KEY  the request signing key the app and the server share (default: a new random one)
 set -euo pipefail
 cd "$(dirname "$0")/.."
 DEVICE_HOME="${DEVICE_HOME:-/tmp/jalmeVio-device}"
 DATA="${DATA:-$DEVICE_HOME/server-data.json}"
 PORT="${PORT:-5080}"
+export JALMEVIO_API_KEY="${JALMEVIO_API_KEY:-$(head -c 32 /dev/urandom | base64)}"
 dotnet build stubs/Device -nologo -v q >&2
 dotnet build stubs/Server -nologo -v q >&2
 mkdir -p "$DEVICE_HOME"

@@ -37,6 +37,7 @@ namespace Tests
             Environment.SetEnvironmentVariable("HOME", Home);
             Environment.SetEnvironmentVariable("JALMEVIO_API_URL", "http://127.0.0.1:" + port + "/api/");
             Environment.SetEnvironmentVariable("HTTP_PROXY", "http://127.0.0.1:" + port);
+            Environment.SetEnvironmentVariable("JALMEVIO_API_KEY", "tests-signing-key");
             Directory.CreateDirectory(Path.Combine(Home, "Documents", "shared_prefs"));
             LockServer.Start(port, dataFile);
         }

@@ -269,12 +269,14 @@ namespace Server
 
         /// <summary>
         /// Recomputes the HMAC that CustomDelegatingHandler puts in "Authorization: dvl
-        /// signature:nonce:timestamp", and refuses a timestamp more than five minutes off.
+        /// signature:nonce:timestamp" with the key shared in JALMEVIO_API_KEY, and refuses a
+        /// timestamp more than five minutes off.
         /// </summary>
         private static bool SignatureValid(HttpListenerRequest request, byte[] body)
         {
+            var key = Environment.GetEnvironmentVariable("JALMEVIO_API_KEY");
             var parts = (request.Headers["Authorization"] ?? string.Empty).Split(' ', ':');
-            if (parts.Length != 4 || parts[0] != "dvl" || !long.TryParse(parts[3], out var timeStamp)
+            if (key == null || parts.Length != 4 || parts[0] != "dvl" || !long.TryParse(parts[3], out var timeStamp)
                 || Math.Abs(DateTimeOffset.UtcNow.ToUnixTimeSeconds() - timeStamp) > 300)
             {
                 return false;
@@ -282,7 +284,7 @@ namespace Server
 
             var payload = body.Length == 0 ? string.Empty : Convert.ToBase64String(MD5.HashData(body));
             var raw = string.Join("+", request.HttpMethod, HttpUtility.UrlEncode(request.Url.AbsoluteUri.ToLower()), parts[3], parts[2], payload);
-            using (var hmac = new HMACSHA512(Encoding.ASCII.GetBytes(parts[3])))
+            using (var hmac = new HMACSHA512(Encoding.ASCII.GetBytes(key)))
             {
                 return Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(raw))) == parts[1];
             }

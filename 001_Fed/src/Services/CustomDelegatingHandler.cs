@@ -13,6 +13,11 @@ namespace Fed.Services
 {
     public class CustomDelegatingHandler : DelegatingHandler
     {
+        /// <summary>
+        /// The key shared with the lock service; it never travels with a request.
+        /// </summary>
+        private static readonly string apiKey = Environment.GetEnvironmentVariable("JALMEVIO_API_KEY");
+
         protected async override
          Task<HttpResponseMessage> SendAsync(HttpRequestMessage request,
          CancellationToken cancellationToken)
@@ -32,7 +37,7 @@ namespace Fed.Services
             }
             //Creating the raw signature string
             string signatureRawData = String.Format("{0}+{1}+{2}+{3}+{4}", requestHttpMethod, requestUri, requestTimeStamp, nonce, base64HashedPayload);
-            byte[] secretKeyBytes = System.Text.Encoding.ASCII.GetBytes(requestTimeStamp);
+            byte[] secretKeyBytes = System.Text.Encoding.ASCII.GetBytes(apiKey);
             var signature = Encoding.UTF8.GetBytes(signatureRawData);
             using (var hmac = new HMACSHA512(secretKeyBytes))
             {

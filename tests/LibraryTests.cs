@@ -28,6 +28,8 @@ namespace Tests
             string message;
             Assert.False(Validations.EmailValidation("   ", out message));
             Assert.Equal(Messages.EmptyEmailMessage, message);
+            Assert.False(Validations.EmailValidation(null, out message));
+            Assert.Equal(Messages.EmptyEmailMessage, message);
             Assert.False(Validations.EmailValidation("user@example", out message));
             Assert.Equal(Messages.InvalidEmailMessage, message);
             Assert.True(Validations.EmailValidation(" user@example.com ", out message));

@@ -92,10 +92,7 @@ namespace Fed.Constants
             /// </summary>
             public const string inactiveLock = " Inactive Lock";
             public const string inactiveLocks = " Inactive Locks";
-            /// <summary>
-            /// Both singular and plural active keys hold the same plural text.
-            /// </summary>
-            public const string activeLock = " Active Locks";
+            public const string activeLock = " Active Lock";
             public const string activeLocks = " Active Locks";
         }
 

@@ -9,19 +9,23 @@ namespace Fed.Helpers
         /// </summary>  
         public static Task<bool> IsInternetAvailable()
         {
-            // Any failure, including the 4-second timeout, reports no connectivity.
-            try
+            // Runs on a pool thread so the caller's thread isn't held while the probe waits.
+            return Task.Run(() =>
             {
-                using (var client = new MyWebClient())
-                using (client.OpenRead("http://clients3.google.com/generate_204"))
+                // Any failure, including the 4-second timeout, reports no connectivity.
+                try
                 {
-                    return Task.FromResult(true);
+                    using (var client = new MyWebClient())
+                    using (client.OpenRead("http://clients3.google.com/generate_204"))
+                    {
+                        return true;
+                    }
                 }
-            }
-            catch
-            {
-                return Task.FromResult(false);
-            }
+                catch
+                {
+                    return false;
+                }
+            });
         }
     }
 

@@ -13,9 +13,8 @@ namespace Fed.Helpers
             // Something, "@", then a part with a dot in it: "user@example" fails.
             var regex = new Regex(@"^.+@.+\..+$");
 
-            // Trimmed first so whitespace-only input gets the empty message; a null address throws
-            // here.
-            if (string.IsNullOrWhiteSpace(emailAddress.Trim()))
+            // Null and whitespace-only input get the empty message.
+            if (string.IsNullOrWhiteSpace(emailAddress))
             {
                 message = Constants.Messages.EmptyEmailMessage;
                 return false;

@@ -220,12 +220,12 @@ namespace Fed.Helpers
 
             if (syncResponse.Facilities != null)
             {
-                var facilitys = Repository.Find<Facility>();
-                if (facilitys.Count > 0)
+                var facilities = Repository.Find<Facility>();
+                if (facilities.Count > 0)
                 {
                     foreach (var item in syncResponse.Facilities)
                     {
-                        var temp = facilitys.Find(o => o.FacilityID == item.FacilityID);
+                        var temp = facilities.Find(o => o.FacilityID == item.FacilityID);
                         if (temp != null)
                             item.DbId = temp.DbId;
                     }

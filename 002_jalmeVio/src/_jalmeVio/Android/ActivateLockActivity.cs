@@ -23,7 +23,7 @@ namespace _jalmeVio.Android
 
         ListView listViewActivatedLock;
         AppCompatButton btnDone;
-        AppCompatTextView txtActivedStatus, txtDeactivedStatus;
+        AppCompatTextView txtActiveStatus, txtInactiveStatus;
         List<LockModel> _activateLockItem = new List<LockModel>();
         ProgressDialog progressDialog;
         bool isClicked, isResumed;
@@ -112,13 +112,13 @@ namespace _jalmeVio.Android
             }
             listViewActivatedLock = FindViewById<ListView>(Resource.Id.listViewUserActivateLock);
             btnDone = FindViewById<AppCompatButton>(Resource.Id.btnActivateLockDone);
-            txtActivedStatus = FindViewById<AppCompatTextView>(Resource.Id.txtActivateLockActiveStatus);
-            txtDeactivedStatus = FindViewById<AppCompatTextView>(Resource.Id.txtActivateLockDeactiveStatus);
+            txtActiveStatus = FindViewById<AppCompatTextView>(Resource.Id.txtActivateLockActiveStatus);
+            txtInactiveStatus = FindViewById<AppCompatTextView>(Resource.Id.txtActivateLockDeactiveStatus);
             listViewActivatedLock.Adapter = new ActivateLockAdapter(this, _activateLockItem);
             // The singular is used only for exactly one: 1 gives "1 Active Lock", while 0 or 3
             // gives "0 Active Locks" or "3 Active Locks".
-            txtActivedStatus.Text = _activateLockItem.FindAll(x => x.Active == true).Count + (_activateLockItem.FindAll(x => x.Active == true).Count == 1 ? " Active Lock" : " Active Locks");
-            txtDeactivedStatus.Text = _activateLockItem.FindAll(x => x.Active == false).Count + (_activateLockItem.FindAll(x => x.Active == false).Count == 1 ? " Inactive Lock" : " Inactive Locks");
+            txtActiveStatus.Text = _activateLockItem.FindAll(x => x.Active == true).Count + (_activateLockItem.FindAll(x => x.Active == true).Count == 1 ? " Active Lock" : " Active Locks");
+            txtInactiveStatus.Text = _activateLockItem.FindAll(x => x.Active == false).Count + (_activateLockItem.FindAll(x => x.Active == false).Count == 1 ? " Inactive Lock" : " Inactive Locks");
 
 
             if (!btnDone.HasOnClickListeners)

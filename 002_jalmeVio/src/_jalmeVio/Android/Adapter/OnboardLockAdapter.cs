@@ -47,14 +47,14 @@ namespace _jalmeVio.Android.Adapter
             {
                 holder = new OnboardLockAdapterViewHolder();
                 view = context.GetSystemService(Context.LayoutInflaterService).JavaCast<global::Android.Views.LayoutInflater>().Inflate(Resource.Layout.item_onboard_lock, null);
-                holder.SerailCode = view.FindViewById<global::Android.Support.V7.Widget.AppCompatTextView>(Resource.Id.tvSerialCode);
+                holder.SerialCode = view.FindViewById<global::Android.Support.V7.Widget.AppCompatTextView>(Resource.Id.tvSerialCode);
                 holder.FacilityAssigned = view.FindViewById<global::Android.Support.V7.Widget.AppCompatTextView>(Resource.Id.tvFacilityAssigned);
                 holder.imgDelete = view.FindViewById<ImageView>(Resource.Id.imgDelete);
                 holder.imgEdit = view.FindViewById<ImageView>(Resource.Id.imgEdit);
                 view.Tag = holder;
             }
 
-            holder.SerailCode.Text = _onboardLock[position].SerialCode;
+            holder.SerialCode.Text = _onboardLock[position].SerialCode;
             // As in the activation list, a FacilityID that matches no stored facility shows "N/A".
             holder.FacilityAssigned.Text = Repository.FindOne<Facility>(x => x.FacilityID == _onboardLock[position].FacilityID)?.FacilityName ?? "N/A";
             // Row views are recycled, so the position goes on each icon's Tag and is refreshed on
@@ -97,7 +97,7 @@ namespace _jalmeVio.Android.Adapter
 
     class OnboardLockAdapterViewHolder : Java.Lang.Object
     {
-        public global::Android.Support.V7.Widget.AppCompatTextView SerailCode { get; set; }
+        public global::Android.Support.V7.Widget.AppCompatTextView SerialCode { get; set; }
         public global::Android.Support.V7.Widget.AppCompatTextView FacilityAssigned { get; set; }
         public ImageView imgDelete { get; set; }
         public ImageView imgEdit { get; set; }

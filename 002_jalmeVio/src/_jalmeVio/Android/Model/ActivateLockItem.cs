@@ -4,7 +4,7 @@ namespace _jalmeVio.Android.Model
     {
         public int LocalId { get; set; }
         public string SerialCode { get; set; }
-        public string FalcutyAssigned { get; set; }
+        public string FacilityAssigned { get; set; }
         public int UnlockCode { get; set; }
         public bool LockStatus { get; set; }
     }

@@ -46,7 +46,7 @@ namespace Fed.Helpers
         {
             try
             {
-                var SerialManager = new SerialManager();
+                var serialManager = new SerialManager();
                 var syncTime = string.Empty;
 
                 if (!await Fed.Helpers.Connectivity.IsInternetAvailable())
@@ -70,7 +70,7 @@ namespace Fed.Helpers
                 {
                     // Pushes all local edits in one request; page 1 with size 0 sends rather than
                     // pages.
-                    response = await SerialManager.SyncAsync(token, list, 1, 0, cancellationTokenSource);
+                    response = await serialManager.SyncAsync(token, list, 1, 0, cancellationTokenSource);
 
                     if (response != null)
                     {
@@ -97,7 +97,7 @@ namespace Fed.Helpers
 
                 if (firstSync)
                 {
-                    response = await SerialManager.SyncAsync(token, null, 1, numPerPage, cancellationTokenSource);
+                    response = await serialManager.SyncAsync(token, null, 1, numPerPage, cancellationTokenSource);
 
                     if (!response.IsSuccess)
                     {
@@ -133,7 +133,7 @@ namespace Fed.Helpers
                     
                     while (response.Data.nextPage != null)
                     {
-                        response = await SerialManager.SyncAsync(token, null, (int)response.Data.nextPage, numPerPage, cancellationTokenSource);
+                        response = await serialManager.SyncAsync(token, null, (int)response.Data.nextPage, numPerPage, cancellationTokenSource);
 
                         if (!response.IsSuccess)
                         {
@@ -255,7 +255,7 @@ namespace Fed.Helpers
         /// </summary>
         public static async Task<bool> ReportSyncAsync(string token, CancellationTokenSource cancellationTokenSource = null)
         {
-            var SerialManager = new SerialManager();
+            var serialManager = new SerialManager();
             var syncReport = new List<SyncReportSendToModel>();
             var syncRecord = Repository.Find<SyncReportDetailsModel>();
             if (syncRecord.Count > 0)
@@ -270,7 +270,7 @@ namespace Fed.Helpers
                     });
                 }
 
-                var response = await SerialManager.EmailReportSyncAsync(token, syncReport, cancellationTokenSource);
+                var response = await serialManager.EmailReportSyncAsync(token, syncReport, cancellationTokenSource);
                 if (!response.IsSuccess)
                 {
                     return false;

@@ -30,11 +30,11 @@ namespace Fed.Android.Services
             {
                 prefs = PreferenceManager.GetDefaultSharedPreferences(Application.Context);
                 editor = prefs.Edit();
-                var isSyncSuccessful = await SyncHelper.SyncDatabaseAsync(prefs.GetString("token", string.Empty));
+                var syncResult = await SyncHelper.SyncDatabaseAsync(prefs.GetString("token", string.Empty));
 
                 // The dialog is shown only while an activity has flagged the app as running, and
                 // it is posted to the UI thread because Run does not execute there.
-                if (prefs.GetBoolean("isApplicationRunning", false) && !string.IsNullOrEmpty(isSyncSuccessful.ErrorMessage))
+                if (prefs.GetBoolean("isApplicationRunning", false) && !string.IsNullOrEmpty(syncResult.ErrorMessage))
                 {
                     ActivityHelper.activity.RunOnUiThread(() =>
                     {
@@ -44,16 +44,16 @@ namespace Fed.Android.Services
 
                 // Any error clears loggedIn and rememberMe whether or not the dialog was shown, so
                 // the next activity OnResume sends the user to login.
-                if (!string.IsNullOrEmpty(isSyncSuccessful.ErrorMessage))
+                if (!string.IsNullOrEmpty(syncResult.ErrorMessage))
                 {
                     editor.PutBoolean("loggedIn", false);
                     editor.PutBoolean("rememberMe", false);
                     editor.Apply();
                 }
                 else
-                if (!string.IsNullOrEmpty(isSyncSuccessful.SyncTime))
+                if (!string.IsNullOrEmpty(syncResult.SyncTime))
                 {
-                    editor.PutString("lastsync", isSyncSuccessful.SyncTime);
+                    editor.PutString("lastsync", syncResult.SyncTime);
                     editor.Apply();
                 }
             }

@@ -44,7 +44,7 @@ namespace Fed.Models.ServerResponses
                         return "Assigned Auction";
                     default:
                         return "NA";
-                };
+                }
 
             }
         }

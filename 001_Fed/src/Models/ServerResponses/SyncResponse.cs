@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using _jalmeVio.Interface;
 using Newtonsoft.Json;
 using SQLite;
@@ -95,7 +94,7 @@ namespace Fed.Models.ServerResponses
             set
             {
                 _unitNumbersString = value;
-                _unitNumbers = string.IsNullOrEmpty(value) ? new string[0] : value.Split(',').ToArray();
+                _unitNumbers = string.IsNullOrEmpty(value) ? new string[0] : value.Split(',');
             }
         }
 
@@ -127,7 +126,7 @@ namespace Fed.Models.ServerResponses
             set
             {
                 _delinquentUnitsString = value;
-                _delinquentUnits = string.IsNullOrEmpty(value) ? new string[0] : value.Split(',').ToArray(); ;
+                _delinquentUnits = string.IsNullOrEmpty(value) ? new string[0] : value.Split(',');
             }
         }
 
@@ -137,7 +136,7 @@ namespace Fed.Models.ServerResponses
             set
             {
                 _vacantUnitsString = value;
-                _vacantUnits = string.IsNullOrEmpty(value) ? new string[0] : value.Split(',').ToArray(); ;
+                _vacantUnits = string.IsNullOrEmpty(value) ? new string[0] : value.Split(',');
             }
         }
         public int DbId { get; set; }

@@ -47,12 +47,10 @@ namespace _jalmeVio.Android.Adapter
             }
 
             holder.SerialCode.Text = _activateLockItem[position].SerialCode;
-            // Shows "N/A" when the lock has no unlock code yet; otherwise the number is shown as
-            // text.
-            holder.UnlockCode.Text = _activateLockItem[position].UnlockCode == null ? "N/A" : _activateLockItem[position].UnlockCode.ToString();
-            var facilityList = Repository.FindOne<Facility>(x => x.FacilityID == _activateLockItem[position].FacilityID);
-            // Each FindOne here queries the repository separately, so one row can hit storage up
-            // to three times. A facility id with no match shows "N/A" instead of throwing.
+            // Shows "N/A" when the lock has no unlock code yet.
+            holder.UnlockCode.Text = _activateLockItem[position].UnlockCode == null ? "N/A" : _activateLockItem[position].UnlockCode;
+            // Each FindOne here queries the repository separately, so one row can hit storage
+            // twice. A facility id with no match shows "N/A" instead of throwing.
             holder.FacilityName.Text = (Repository.FindOne<Facility>(x => x.FacilityID == _activateLockItem[position].FacilityID)) == null ? "N/A" : Repository.FindOne<Facility>(x => x.FacilityID == _activateLockItem[position].FacilityID)?.FacilityName;
             // Only Active decides the label, so any lock that is not active reads "Failed".
             holder.LockStatus.Text = _activateLockItem[position].Active ? "Success": "Failed";

@@ -307,6 +307,7 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        O = 26,
         P = 28,
     }
 

@@ -26,7 +26,7 @@ namespace Fed.Android.Services
         {
             // A service started with StartForegroundService must go to the foreground, and from
             // API 26 its notification needs a channel.
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var notificationManager = (NotificationManager)GetSystemService(NotificationService);
                 notificationManager.CreateNotificationChannel(new NotificationChannel(ChannelId, "Sync", NotificationImportance.Low));

@@ -11,7 +11,7 @@ namespace Fed.Android.Services
         {
             // From API 26 a background app cannot start a plain service, so the service is started
             // as a foreground service instead.
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 context.StartForegroundService(new Intent(context, typeof(BackgroundService)));
             }
